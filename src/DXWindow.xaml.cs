@@ -72,6 +72,18 @@ namespace NorneRix {
             catch { }
         }
 
+        private void SetSocket() {
+            try {
+                _socket = new EasySocketX.EasySocketXX();
+                _socket.Port = 10004;
+                _socket.OnSConnect += _socket_OnSConnect;
+                _socket.OnSConnected += _socket_OnSConnected;
+                _socket.OnSDisconnect += _socket_OnSDisconnect;
+                _socket.OnSDataReceiveString += _socket_OnSDataReceiveString;
+            }
+            catch { }
+        }
+
         private void SetTimer() {
             _t = new DispatcherTimer();
             _t.Interval = new TimeSpan(0, 0, 1);

@@ -1,0 +1,9 @@
+namespace NorneRix.LIB
+{
+    public enum LogType
+    {
+        Normal,
+        System,
+        Error
+    }
+}
