@@ -156,6 +156,10 @@ namespace NorneRix.Settings
                     }
                     else { count = _tv.Nodes.Count; }
                 }
+                Env.SetEnv("MITSUBISHI", "IP", tbMB_IP.Text);
+                Env.SetEnv("MITSUBISHI", "Port", tbMB_Port.Text);
+                Env.SetEnv("MITSUBISHI", "Cycle", tbMB_Cycle.Text);
+
                 Env.SetEnv("FANUC", "Name", name);
                 Env.SetEnv("FANUC", "IP", ip);
                 Env.SetEnv("FANUC", "Port", port);
