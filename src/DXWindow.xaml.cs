@@ -23,7 +23,6 @@ namespace NorneRix {
         EasySocketX.EasySocketXX _socket = null;
         List<Thread> thList = new List<Thread>();
         Thread _thDBInsert = null;
-        Thread _thFanuc = null;
 
         List<string> _arrConnectedDeviceIP = new List<string>();
         List<string> _arrConnectedDevicePort = new List<string>();
@@ -51,8 +50,6 @@ namespace NorneRix {
                     _t.Stop();
                 if (_socket.ServerActive)
                     _socket.ServerActive = false;
-                if (_thFanuc.IsAlive)
-                    _thFanuc.Interrupt();
                 if (thList[0].IsAlive) {
                     for (int i = 0; i < thList.Count; i++)
                         thList[i].Interrupt();
@@ -60,7 +57,6 @@ namespace NorneRix {
 
                 _t = null;
                 _socket = null;
-                _thFanuc = null;
             }
             catch { }
         }
@@ -139,7 +135,7 @@ namespace NorneRix {
         bool isRunning = false;
         private void SetThread() {
             try {
-                _thDBInsert = new Thread(new ThreadStart(Run));
+                _thDBInsert = new Thread(new ThreadStart(Run)) { IsBackground = true };
                 _run = new short[TcpKey.FANUC_Count];
                 _emergency = new short[TcpKey.FANUC_Count];
                 _fanucArr = new RecvPacket[TcpKey.FANUC_Count];
@@ -147,7 +143,10 @@ namespace NorneRix {
                     _run[i] = -1;
                     _emergency[i] = -1;
                     _fanucArr[i] = new RecvPacket() { wo_cnt = 999 };
-                    Thread th = new Thread(new ParameterizedThreadStart(RunFANUC));
+                    Thread th = new Thread(new ParameterizedThreadStart(o => {
+                        try { RunFANUC(o); }
+                        catch (ThreadInterruptedException) { } // 종료 시 Interrupt로 멈춤
+                    })) { IsBackground = true };
                     thList.Add(th);
                 }
             }
@@ -590,12 +589,7 @@ namespace NorneRix {
                         _t.Stop();
                     if (_socket.ServerActive)
                         _socket.ServerActive = false;
-                    if (_thFanuc.IsAlive)
-                        _thFanuc.Interrupt();
                     
-                    _t = null;
-                    _socket = null;
-                    _thFanuc = null;
                     if (thList[0].IsAlive) {
                         for (int i = 0; i < thList.Count; i++)
                             thList[i].Interrupt();
