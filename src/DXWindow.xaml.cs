@@ -449,10 +449,11 @@ namespace NorneRix {
             while (true) {
                 while (isRunning) {                    
                     for (int i = _arrPacket.Count, length = 0; length < i; length++) {
+                        short result = -1;
                         try {
                             try {
                                 string errMsg = string.Empty;
-                                short result = DBMssql.Set<RecvPacket>(eSP.SP_WORKCOUNT, _arrPacket[length], ref errMsg);
+                                result = DBMssql.Set<RecvPacket>(eSP.SP_WORKCOUNT, _arrPacket[length], ref errMsg);
                                 if (result == 1) {
                                     systemLog.Write(LogType.System, $"데이터베이스 Insert 성공! {length + 1}/{i} ");
                                     if (Env.WriteCSV(_arrPacket[length]) == 1)
@@ -473,7 +474,7 @@ namespace NorneRix {
                             }
                         }
                         finally {
-                            if (length == i - 1)
+                            if (length == i - 1 && result != 0)
                                 _arrPacket.RemoveRange(0, i);
                         }
                     }
