@@ -50,7 +50,7 @@ namespace NorneRix {
                     _t.Stop();
                 if (_socket.ServerActive)
                     _socket.ServerActive = false;
-                if (thList[0].IsAlive) {
+                if (thList.Any(th => th.IsAlive)) {
                     for (int i = 0; i < thList.Count; i++)
                         thList[i].Interrupt();
                 }
@@ -591,7 +591,7 @@ namespace NorneRix {
                     if (_socket.ServerActive)
                         _socket.ServerActive = false;
                     
-                    if (thList[0].IsAlive) {
+                    if (thList.Any(th => th.IsAlive)) {
                         for (int i = 0; i < thList.Count; i++)
                             thList[i].Interrupt();
                     }
