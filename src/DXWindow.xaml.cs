@@ -107,13 +107,13 @@ namespace NorneRix {
                             pd.mc_ip = "192.168.0.161";
                             pd.wo_cnt = 1;
                             pd.wo_dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            _arrPacket.Add(pd);
+                            lock (_arrPacket) _arrPacket.Add(pd);
 
                             RecvPacket pd1 = new RecvPacket();
                             pd1.mc_ip = "192.168.0.162";
                             pd1.wo_cnt = 1;
                             pd1.wo_dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                            _arrPacket.Add(pd1);
+                            lock (_arrPacket) _arrPacket.Add(pd1);
                         }
                     }
                     catch { }
@@ -273,11 +273,11 @@ namespace NorneRix {
 
                             if (TcpKey.IsHigh) {
                                 if (_recvPacket[6] == 'H') {
-                                    _arrPacket.Add(pd);
+                                    lock (_arrPacket) _arrPacket.Add(pd);
                                 }
                             }
                             else {
-                                _arrPacket.Add(pd);
+                                lock (_arrPacket) _arrPacket.Add(pd);
                             }
 
                             for (int j = 0; j < _arrConnectedDeviceItems.Count; j++) {
@@ -383,7 +383,7 @@ namespace NorneRix {
                                             break;
                                     }
                                     rcv.wo_dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                                    _arrPacket.Add(rcv);
+                                    lock (_arrPacket) _arrPacket.Add(rcv);
 
                                     _run[i] = _tmpRun;
                                     _emergency[i] = _tmpEmer;
@@ -408,14 +408,14 @@ namespace NorneRix {
                                         rcv.wo_cnt = 1;
                                         rcv.wo_dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                         rcv.total_cnt = TotalCount;
-                                        _arrPacket.Add(rcv);
+                                        lock (_arrPacket) _arrPacket.Add(rcv);
                                     }
                                     else if (_fanucArr[i].wo_cnt < TotalCount) {
                                         for (int z = 0; z < (TotalCount - _fanucArr[i].wo_cnt); z++) {
                                             rcv.wo_cnt = 1;
                                             rcv.wo_dt = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                             rcv.total_cnt = TotalCount;
-                                            _arrPacket.Add(rcv);
+                                            lock (_arrPacket) _arrPacket.Add(rcv);
                                         }
                                         _fanucArr[i].wo_cnt = TotalCount;
                                     }
@@ -444,6 +444,7 @@ namespace NorneRix {
 
         #endregion
 
+        // 여러 스레드가 Add하고 DB 스레드만 앞에서부터 지우므로, Add와 RemoveRange는 잠근다.
         private List<RecvPacket> _arrPacket = new List<RecvPacket>();
         void Run() {
             while (true) {
@@ -461,21 +462,21 @@ namespace NorneRix {
                                 }
                                 else if (result == 0) {
                                     systemLog.Write(LogType.Error, $"데이터베이스 Insert 실패! {length + 1}/{i}");
-                                    _arrPacket.RemoveRange(0, length);
+                                    lock (_arrPacket) _arrPacket.RemoveRange(0, length);
                                     if (length == 0)
-                                        _arrPacket.RemoveRange(0, 1);
+                                        lock (_arrPacket) _arrPacket.RemoveRange(0, 1);
                                     break;
                                 }                                    
                                 Thread.Sleep(10);
                             }
                             catch (Exception ex) {
                                 systemLog.Write(LogType.Error, $"Exception: {ex.Message}");
-                                _arrPacket.RemoveRange(0, length);
+                                lock (_arrPacket) _arrPacket.RemoveRange(0, length);
                             }
                         }
                         finally {
                             if (length == i - 1 && result != 0)
-                                _arrPacket.RemoveRange(0, i);
+                                lock (_arrPacket) _arrPacket.RemoveRange(0, i);
                         }
                     }
 
