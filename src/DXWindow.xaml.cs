@@ -472,6 +472,8 @@ namespace NorneRix {
                             catch (Exception ex) {
                                 systemLog.Write(LogType.Error, $"Exception: {ex.Message}");
                                 lock (_arrPacket) _arrPacket.RemoveRange(0, length);
+                                result = 0; // 실패와 같이 이번 회차를 끝낸다
+                                break;
                             }
                         }
                         finally {
