@@ -401,6 +401,8 @@ namespace NorneRix {
                                 int TotalCount = Convert.ToInt32(param.u.cdata);
 
                                 if (_fanucArr[i].wo_cnt != TotalCount) {
+                                    if (isEvent) // 상태 패킷은 이미 큐에 있으므로 수량은 새 패킷으로
+                                        rcv = new RecvPacket() { mc_ip = ip };
                                     if (_fanucArr[i].wo_cnt == 999) {
                                         // 프로그램 재시작
                                         _fanucArr[i].wo_cnt = TotalCount;
