@@ -421,6 +421,8 @@ namespace NorneRix {
                                         }
                                         _fanucArr[i].wo_cnt = TotalCount;
                                     }
+                                    else // 카운터가 리셋되어 작아짐
+                                        _fanucArr[i].wo_cnt = TotalCount;
                                     isEvent = true;
                                 }
                                 #endregion
