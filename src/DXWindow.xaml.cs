@@ -101,6 +101,7 @@ namespace NorneRix {
                     }
 
                     /*테스트용*/
+#if DEBUG
                     try {
                         if (DateTime.Now.ToString("mmss") == "3000" || DateTime.Now.ToString("mmss") == "0000") {
                             RecvPacket pd = new RecvPacket();
@@ -117,6 +118,7 @@ namespace NorneRix {
                         }
                     }
                     catch { }
+#endif
                 }
                 catch(Exception ex) {
                     systemLog.Write(LogType.Error, $"타이머에 문제가 발생하여 재실행합니다. Error: {ex.Message}");
