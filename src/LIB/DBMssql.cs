@@ -32,10 +32,11 @@ namespace NorneRix.LIB
         public static DataSet mProcDS(eSP procedure, object ModelField, object CommonField, ref string strError,
               ref int? TotalQuery)
         {
+            SqlConnection con = null;
             try
             {
                 _mSqlErrorMsg = "";
-                var con = new SqlConnection();
+                con = new SqlConnection();
                 con.ConnectionString = _mConString;
                 con.Open();
                 var command = new SqlDataAdapter(procedure + "", con);
@@ -59,6 +60,7 @@ namespace NorneRix.LIB
             }
             catch (Exception e)
             {
+                con?.Close();
                 strError = "Exception :" + e.Message;
                 _mSqlErrorMsg = "Exception :" + e.Message;
                 return null;
