@@ -33,24 +33,23 @@ namespace NorneRix.Tests
         }
 
         [Fact]
-        public void ReadCSV_ImportsOneFileACallAndDeletesIt()
+        public void ReadCSV_KeepsTheFileWhenTheDatabaseRefusesAPlan()
         {
             WritePlan("plan1.csv", "2026-12-13,가공기1,LOT-01,10,127.0.0.161", "2026-12-13,가공기2,LOT-02,20,127.0.0.162");
-            WritePlan("plan2.csv", "2026-12-14,가공기1,LOT-03,30,127.0.0.161");
 
-            Assert.Equal(1, Env.ReadCSV());
+            Assert.Equal(-1, Env.ReadCSV());
             Assert.Single(Directory.GetFiles(_dir + "Send"));
-            Assert.Equal(1, Env.ReadCSV());
-            Assert.Equal(0, Env.ReadCSV());
         }
 
         [Fact]
-        public void ReadCSV_LineOfFourFieldsFailsAndKeepsTheFile()
+        public void ReadCSV_LineOfFourFieldsFailsAndKeepsTheFileClosed()
         {
             WritePlan("plan.csv", "2026-12-13,가공기1,LOT-01,10");
 
             Assert.Equal(-1, Env.ReadCSV());
-            Assert.Single(Directory.GetFiles(_dir + "Send"));
+            string file = Directory.GetFiles(_dir + "Send").Single();
+            // Fails while a reader still holds the file.
+            File.Open(file, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

@@ -1,8 +1,9 @@
 -- MD Server database: the database PLANT_DB, a table for each procedure, and the two
 -- procedures that DBMssql runs. Run once on the SQL Server:
 --   sqlcmd -S <server>,<port> -U sa -P <password> -i NorneRix.sql
--- Each procedure inserts one row, sets @TotalQuery to the rows written, and leaves @sVal NULL
--- on success or puts the error text in it on failure.
+-- Each procedure inserts one row (SP_WORKPLAN none when the same row is already there), sets
+-- @TotalQuery to the rows written, and leaves @sVal NULL on success or puts the error text in it
+-- on failure.
 
 IF DB_ID('PLANT_DB') IS NULL
     CREATE DATABASE PLANT_DB;
@@ -78,8 +79,12 @@ AS
 BEGIN
     SET NOCOUNT ON;
     BEGIN TRY
+        -- A plan file that failed part-way is read again from its first line, so a row that
+        -- is already here is skipped.
         INSERT INTO TB_WORKPLAN (wo_dt, mc_ip, mc_nm, lot_no, wo_cnt)
-        VALUES (@wo_dt, @mc_ip, @mc_nm, @lot_no, @wo_cnt);
+        SELECT @wo_dt, @mc_ip, @mc_nm, @lot_no, @wo_cnt
+        WHERE NOT EXISTS (SELECT 1 FROM TB_WORKPLAN WHERE wo_dt = @wo_dt AND mc_ip = @mc_ip
+                          AND mc_nm = @mc_nm AND lot_no = @lot_no AND wo_cnt = @wo_cnt);
         SET @TotalQuery = @@ROWCOUNT;
         SET @sVal = NULL;
     END TRY

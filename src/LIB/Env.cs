@@ -30,6 +30,7 @@ namespace NorneRix.LIB
         /// </summary>
         public static short ReadCSV()
         {
+            System.IO.StreamReader sr = null;
             try
             {
                 var files = System.IO.Directory.GetFiles(csvFilePath + "Send", "*.csv");
@@ -38,25 +39,28 @@ namespace NorneRix.LIB
                     foreach (var f in files)
                     {
                         // Files are read as euc-kr.
-                        System.IO.StreamReader sr = new System.IO.StreamReader(f, Encoding.GetEncoding("euc-kr"));
+                        sr = new System.IO.StreamReader(f, Encoding.GetEncoding("euc-kr"));
                         while (!sr.EndOfStream)
                         {
                             var read = sr.ReadLine();
                             string[] splited = read.Split(',');
                             WORK_PLAN wp = new WORK_PLAN();
                             // Column order is date, machine name, lot, count, IP; a line with
-                            // fewer than five fields or a non-numeric count throws and gives -1.
+                            // fewer than five fields or a non-numeric count throws and gives -1,
+                            // and the file stays.
                             wp.wo_dt = splited[0];
                             wp.mc_ip = splited[4];
                             wp.mc_nm = splited[1];
                             wp.lot_no = splited[2];
                             wp.wo_cnt = Convert.ToInt32(splited[3]);
                             string message = string.Empty;
-                            DBMssql.Set(eSP.SP_WORKPLAN, wp, ref message);
+                            if (DBMssql.Set(eSP.SP_WORKPLAN, wp, ref message) == 0)
+                                throw new Exception(message);
                         }
                         sr.Close();
-                        // The file is deleted only after every line has been passed to the
-                        // database.
+                        // The file is deleted only after every line has been saved to the
+                        // database; SP_WORKPLAN skips a row it already holds, so a file read
+                        // again after a failure adds no row twice.
                         System.IO.File.Delete(f);
                         // Returns inside the loop, so only the first file is processed per call
                         // and the rest wait for later calls.
@@ -66,7 +70,7 @@ namespace NorneRix.LIB
                 return 0;
             }
             catch (Exception ex)
-            { return -1; }
+            { sr?.Close(); return -1; }
         }
         public static short WriteCSV(RecvPacket packet)
         {
