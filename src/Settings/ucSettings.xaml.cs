@@ -93,18 +93,23 @@ namespace NorneRix.Settings
                 Env.GetEnv("FANUC", "Cycle", cycles);
                 Env.GetEnv("FANUC", "Count", sb);
 
-                // Count drives the loop, so every list must have at least Count entries; a shorter
-                // list or a non-numeric port throws, and the catch leaves any remaining fields,
-                // including the database ones, unfilled.
-                for (int i = 0; i < Convert.ToInt32(sb.ToString()); i++)
+                // Count drives the loop, so every list must have at least Count entries; a missing
+                // Count, a shorter list or a non-numeric port throws, and the catch stops the FANUC
+                // rows there while the database fields below are still filled.
+                try
                 {
-                    FANUC_LIST list = new FANUC_LIST();
-                    list.name = names.ToString().Split(',')[i];
-                    list.ip = ips.ToString().Split(',')[i];
-                    list.port = Convert.ToInt32(ports.ToString().Split(',')[i]);
-                    list.cycle = Convert.ToInt32(cycles.ToString().Split(',')[i]);
-                    _tv.Nodes.Add(new DevExpress.Xpf.Grid.TreeListNode() { Content = list });
+                    for (int i = 0; i < Convert.ToInt32(sb.ToString()); i++)
+                    {
+                        FANUC_LIST list = new FANUC_LIST();
+                        list.name = names.ToString().Split(',')[i];
+                        list.ip = ips.ToString().Split(',')[i];
+                        list.port = Convert.ToInt32(ports.ToString().Split(',')[i]);
+                        list.cycle = Convert.ToInt32(cycles.ToString().Split(',')[i]);
+                        _tv.Nodes.Add(new DevExpress.Xpf.Grid.TreeListNode() { Content = list });
+                    }
                 }
+                catch
+                { }
 
                 Env.GetEnv("DATABASE", "IP", sb);
                 tbDB_IP.Text = sb.ToString();
