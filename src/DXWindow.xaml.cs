@@ -534,7 +534,7 @@ namespace NorneRix {
                 btnSetting.IsEnabled = false;
                 isRunning = true;
 
-                if (!thList[0].IsAlive) {
+                if (!thList.Any(th => th.IsAlive)) {
                     for(int i = 0; i < thList.Count; i++)
                         thList[i].Start(i);
                 }
