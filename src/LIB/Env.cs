@@ -101,13 +101,10 @@ namespace NorneRix.LIB
         {
             try
             {
-                // When the root folder is missing, the call only creates it and writes no log, so
-                // that entry is lost.
                 if (!System.IO.Directory.Exists(filePath))
                 {
                     System.IO.Directory.CreateDirectory(filePath);
                 }
-                else
                 {
                     //새로운 년도 처리
                     if (!System.IO.Directory.Exists(filePath + @"\" + System.DateTime.Now.ToString("yyyy")))
