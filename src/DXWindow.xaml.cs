@@ -241,7 +241,7 @@ namespace NorneRix {
 
                         if (_recvPacket.Length != 32) {
                             systemLog.Write(LogType.Error, $"[Packet Size Error] {_recvPacket}");
-                            return;
+                            continue;
                         }
 
                         if (cmd == "100") {
