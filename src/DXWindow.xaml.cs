@@ -557,6 +557,7 @@ namespace NorneRix {
                 _arrConnectedDeviceIP.Clear();                
                 _arrConnectedDevicePort.Clear();
                 _arrConnectedDeviceItems.Clear();
+                sp_devicelist.Children.Clear();
 
                 isRunning = false;
                 systemLog.Write(LogType.System, $"TCP Server is closed! [Port: 10004]");
