@@ -28,6 +28,7 @@ namespace NorneRix {
         List<string> _arrConnectedDevicePort = new List<string>();
         List<ucDevice_Items> _arrConnectedDeviceItems = new List<ucDevice_Items>();
         string _recvPacket = string.Empty;
+        DateTime _countResetDay; // 수량을 마지막으로 0으로 만든 날
 
 
         public DXWindow() {
@@ -90,7 +91,8 @@ namespace NorneRix {
                         lbTime.Content = DateTime.Now.ToString("HH:mm:ss");
                     }));
 
-                    if (DateTime.Now.ToString("HH:mm:ss") == "08:00:00") {
+                    if (DateTime.Now.ToString("HH:mm") == "08:00" && _countResetDay != DateTime.Today) {
+                        _countResetDay = DateTime.Today;
                         this.Dispatcher.BeginInvoke(new Action(() => {
                             for (int i = 0; i < _arrConnectedDeviceItems.Count; i++)
                                 _arrConnectedDeviceItems[i].lbCount.Content = "0";
