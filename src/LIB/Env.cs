@@ -16,9 +16,9 @@ namespace NorneRix.LIB
         private static extern long WritePrivateProfileString(string section, string key, string val, string filePath);
         public static void GetEnv(string section, string key, StringBuilder temp)
         {
-            // Reads at most 1024 characters, but TcpKey._sb is created with capacity 255, so
-            // callers must pass a buffer large enough for their values.
-            GetPrivateProfileString(section, key, "", temp, 1024, FilePath);
+            // Reads at most the buffer's capacity, so callers must pass a buffer large enough
+            // for their values.
+            GetPrivateProfileString(section, key, "", temp, temp.Capacity, FilePath);
         }
         public static void SetEnv(string section, string key, string temp)
         {

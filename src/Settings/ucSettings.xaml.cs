@@ -81,8 +81,8 @@ namespace NorneRix.Settings
                 Env.GetEnv("MITSUBISHI", "Cycle", sb);
                 tbMB_Cycle.Text = sb.ToString();
 
-                // The FANUC lists use 1024-character buffers to match the read limit in
-                // Env.GetEnv.
+                // The FANUC lists use 1024-character buffers, as Env.GetEnv reads at most a
+                // buffer's capacity.
                 StringBuilder names = new StringBuilder(1024);
                 StringBuilder ips = new StringBuilder(1024);
                 StringBuilder ports = new StringBuilder(1024);
