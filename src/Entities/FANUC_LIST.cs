@@ -34,10 +34,12 @@ namespace NorneRix.Entities
     class TcpKey
     {
         /// <summary>
-        /// All getters below share this one static buffer, so a read overwrites the previous
-        /// contents; reading from two threads at once can mix values.
+        /// All getters below share this buffer, one for each thread, since the FANUC threads and
+        /// the UI read at the same time; a read overwrites that thread's previous contents. It
+        /// holds as much as the settings screen reads.
         /// </summary>
-        public static StringBuilder _sb = new StringBuilder(255);
+        [ThreadStatic] static StringBuilder _sbOfThread;
+        public static StringBuilder _sb => _sbOfThread ?? (_sbOfThread = new StringBuilder(1024));
         public static int MB_Cycle
         {
             get
