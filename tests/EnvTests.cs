@@ -35,6 +35,7 @@ namespace NorneRix.Tests
         [Fact]
         public void ReadCSV_KeepsTheFileWhenTheDatabaseRefusesAPlan()
         {
+            Assert.Equal(0, Env.ReadCSV());
             WritePlan("plan1.csv", "2026-12-13,가공기1,LOT-01,10,127.0.0.161", "2026-12-13,가공기2,LOT-02,20,127.0.0.162");
 
             Assert.Equal(-1, Env.ReadCSV());
