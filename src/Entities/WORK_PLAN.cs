@@ -1,15 +1,15 @@
 namespace NorneRix.Entities
 {
     /// <summary>
-    /// One row of a work-plan CSV file; the property wo_dt is backed by _wt_dt and mc_nm by _mccd.
+    /// One row of a work-plan CSV file.
     /// </summary>
     public class WORK_PLAN
     {
-        string _wt_dt;
+        string _wodt;
         public string wo_dt
         {
-            get {return _wt_dt;}
-            set { _wt_dt = value; }
+            get {return _wodt;}
+            set { _wodt = value; }
         }
         string _ip;
         public string mc_ip
@@ -17,11 +17,11 @@ namespace NorneRix.Entities
             get { return _ip; }
             set { _ip = value; }
         }
-        string _mccd;
+        string _mcnm;
         public string mc_nm
         {
-            get { return _mccd; }
-            set { _mccd = value; }
+            get { return _mcnm; }
+            set { _mcnm = value; }
         }
 
         string _lotno;
