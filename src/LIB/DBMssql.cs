@@ -39,7 +39,7 @@ namespace NorneRix.LIB
                 con = new SqlConnection();
                 con.ConnectionString = _mConString;
                 con.Open();
-                var command = new SqlDataAdapter(procedure + "", con);
+                var command = new SqlDataAdapter(procedure.ToString(), con);
                 command.SelectCommand.CommandType = CommandType.StoredProcedure;
 
 
@@ -139,16 +139,16 @@ namespace NorneRix.LIB
         {
             try
             {
-                var TotalQuery = new int?(0);
+                int? TotalQuery = 0;
                 string strError = string.Empty;
                 // Both Common properties stay null and are skipped in setProcParam, so this adds
                 // no parameters beyond the two outputs.
-                var modelComon = new Common();
+                var modelCommon = new Common();
 
-                var dt = mProcDT(esp, item, modelComon, ref strError, ref TotalQuery);
+                mProcDT(esp, item, modelCommon, ref strError, ref TotalQuery);
 
                 // Any non-empty text in @sVal counts as failure, even when rows were written.
-                if (strError != "") { errMsg = strError; return 0; };
+                if (strError != "") { errMsg = strError; return 0; }
 
                 return 1;
             }
