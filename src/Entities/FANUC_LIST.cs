@@ -69,8 +69,7 @@ namespace NorneRix.Entities
                     LIB.Env.GetEnv("FANUC", "IP", _sb);
                     if (_sb.ToString() == "")
                     { return null; }
-                    string[] r = _sb.ToString().Split(',');
-                    return r;
+                    return _sb.ToString().Split(',');
                 }
                 catch
                 { return null; }
@@ -88,8 +87,7 @@ namespace NorneRix.Entities
                     LIB.Env.GetEnv("FANUC", "Port", _sb);
                     if (_sb.ToString() == "")
                     { return null; }
-                    string[] r = _sb.ToString().Split(',');
-                    return r;
+                    return _sb.ToString().Split(',');
                 }
                 catch
                 { return null; }
@@ -104,8 +102,7 @@ namespace NorneRix.Entities
                     LIB.Env.GetEnv("FANUC", "Cycle", _sb);
                     if (_sb.ToString() == "")
                     { return null; }
-                    string[] r = _sb.ToString().Split(',');
-                    return r;
+                    return _sb.ToString().Split(',');
                 }
                 catch
                 { return null; }
