@@ -208,8 +208,7 @@ namespace NorneRix.Settings
         {
             try
             {
-                var file = @"C:\IOTLog";
-                System.Diagnostics.Process.Start(file);
+                System.Diagnostics.Process.Start(SaveAsFile.filePath);
             }
             catch
             { }
