@@ -98,7 +98,7 @@ namespace NorneRix {
                                 _arrConnectedDeviceItems[i].lbCount.Content = "0";
                         }));
                     }
-                    if ((DateTime.Now.Second % 60) == 0) {
+                    if (DateTime.Now.Second == 0) {
                         Env.ReadCSV();
                     }
 
