@@ -233,7 +233,6 @@ namespace NorneRix {
                         SaveAsFile.Write($"[{DateTime.Now.ToString("HH:mm:ss")}] {_recvPacket}");
 
                         string ip = DataID.Split(',')[0];
-                        string port = DataID.Split(',')[1];
                         string cmd = _recvPacket.Substring(1, 3);
 
                         _lvDataView.Items.Add($"[{DateTime.Now.ToString("HH:mm:ss")}][{ip}] {_recvPacket}");
